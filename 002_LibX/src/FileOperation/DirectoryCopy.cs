@@ -88,8 +88,8 @@ namespace LibX.FileOperation
             {
                 string fullPatch = Path.GetFullPath(dr);
                 // Splitting on ':' as well as '\\' drops the drive colon, so "C:\\a\\b" becomes
-                // "C", "", "a", "b".
-                string[] patchCutted = fullPatch.Split(new Char[] { '\\', ':' });
+                // "C", "", "a", "b"; '/' splits the full paths of Mono ("/a/b" gives "", "a", "b").
+                string[] patchCutted = fullPatch.Split(new Char[] { '\\', ':', '/' });
 
                 foreach(string patch in patchCutted)
                 {
@@ -157,7 +157,7 @@ namespace LibX.FileOperation
                 FileInfo forFile = new FileInfo(fp);
 
                 string filesFromOriginalPath = forFile.Directory.ToString();
-                string[] filePatchCutted = filesFromOriginalPath.Split(new Char[] { '\\', ':' });
+                string[] filePatchCutted = filesFromOriginalPath.Split(new Char[] { '\\', ':', '/' });
 
                 foreach(string filePatch in filePatchCutted)
                 {
