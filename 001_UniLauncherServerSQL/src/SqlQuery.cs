@@ -30,7 +30,7 @@ namespace Uni_Launcher_Server_SQL
         {
             MySqlQuery sqlQuery = new MySqlQuery
             {
-                Server = "db.example",
+                Server = Environment.GetEnvironmentVariable("COMMON_APPS_DB_SERVER") ?? "db.example",
                 Database = "common_apps",
                 Username = "commonApps",
                 Password = "DATABASE_PASSWORD_PLACEHOLDER",
