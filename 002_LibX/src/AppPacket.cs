@@ -426,7 +426,10 @@ namespace LibX {
                     File.Delete(file);
                 }
 
-                foreach (var dir in Directory.GetDirectories(outputServer, "*.*", SearchOption.AllDirectories)) {
+                var extractedDirs = Directory.GetDirectories(outputServer, "*.*", SearchOption.AllDirectories)
+                        .ToList();
+                extractedDirs.Reverse();
+                foreach (var dir in extractedDirs) {
                     Directory.Delete(dir);
                 }
 
