@@ -3,7 +3,6 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using LibX.Security;
 using Uni_Launcher_Server_Main;
 using Xunit;
@@ -15,16 +14,21 @@ public class CryptTests
 
     readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
-    // Answers each dialog of Crypt in turn, by its title, as a person would with the keyboard (needs Xvfb and xdotool).
+    // Answers each new dialog of Crypt in turn, found by its title, as a person would with the keyboard (needs Xvfb
+    // and xdotool). A closed dialog's window may stay mapped until the next dialog runs: it is answered only once.
     static Task Answer(params string[] keys)
     {
-        const string script = @"for k in ""$@""; do
-  id=$(timeout 60 xdotool search --sync --onlyvisible --name '^Uni-Launcher Server$' | head -n 1)
+        const string script = @"seen=0
+for k in ""$@""; do
+  for i in $(seq 300); do
+    id=$(xdotool search --onlyvisible --name '^Uni-Launcher Server$' | grep -vxE ""$seen"" | head -n 1)
+    [ -n ""$id"" ] && break || sleep 0.2
+  done
   [ -n ""$id"" ] || exit 1
+  seen=""$seen|$id""
   sleep 1
   xdotool windowfocus --sync $id
-  key=Escape; [ ""$k"" = Escape ] || { xdotool type --delay 20 ""$k""; key=Return; sleep 1; }
-  while xdotool search --onlyvisible --name '^Uni-Launcher Server$' | grep -qx $id; do xdotool windowfocus --sync $id key $key; sleep 1; done
+  if [ ""$k"" = Escape ]; then xdotool key Escape; else xdotool type --delay 20 ""$k""; sleep 1; xdotool key Return; fi
 done";
         string file = Path.GetTempFileName();
         File.WriteAllText(file, script);
@@ -38,15 +42,10 @@ done";
         string source = Path.Combine(folder, "access.xml"), target = Path.Combine(folder, "crypted.xml");
         File.WriteAllText(source, "<access><user>ann</user></access>");
 
-        Task dialogs = Answer(source, target);
+        Task dialogs = Answer(source, target, "Escape");
         Assert.True(Crypt.CryptAccess());
-        Application.DoEvents(); // lets the last dialog's window close
-        dialogs.Wait();
         Assert.Equal("<access><user>ann</user></access>", new AesCrypto(Key, IV, CipherMode.CBC).AesDecrypt(target));
-
-        dialogs = Answer("Escape");
         Assert.False(Crypt.CryptAccess());
-        Application.DoEvents();
         dialogs.Wait();
     }
 
