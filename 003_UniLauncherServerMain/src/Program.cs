@@ -27,9 +27,10 @@ namespace Uni_Launcher_Server_Main
             {
                 foreach (string road in commands.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    Match match = RoadRegex.Match(road.Trim());
-                    roads.Add((type, match.Groups[1].Value, match.Groups[2].Value, road.Trim() + ";"));
-                    Console.WriteLine(road.Trim() + ";");
+                    string entry = road.Trim() + ";";
+                    Match match = RoadRegex.Match(entry);
+                    roads.Add((type, match.Groups[1].Value, match.Groups[2].Value, entry));
+                    Console.WriteLine(entry);
                 }
             }
 
