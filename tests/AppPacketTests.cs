@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using LibX;
 using Xunit;
 
@@ -103,6 +104,22 @@ public class AppPacketTests : IClassFixture<PacketServerFixture>
     }
 
     [Fact]
+    public void DownloadsEndWhenTheServedSizeDiffersFromTheListing()
+    {
+        packet.GetPackets("client");
+        string zip = Path.Combine(fixture.Data, "product/client/1.1.zip");
+        byte[] listed = File.ReadAllBytes(zip);
+        File.WriteAllBytes(zip, new byte[1 << 20]);
+        try
+        {
+            var downloads = Task.Run(() => new[] { packet.DownloadPacket("client", "1.1"), packet.DownloadLastPacket("client") });
+            Assert.True(downloads.Wait(30000));
+            Assert.All(downloads.Result, path => Assert.Equal(1 << 20, new FileInfo(path).Length));
+        }
+        finally { File.WriteAllBytes(zip, listed); }
+    }
+
+    [Fact]
     public void CopiesAndInstallsAPacket()
     {
         string copy = Path.Combine(fixture.Data, "copy");
@@ -132,6 +149,9 @@ public class AppPacketTests : IClassFixture<PacketServerFixture>
         Assert.Empty(nowhere.GetSubProducts());
         Assert.Empty(nowhere.GetPackets("server"));
         Assert.Null(nowhere.GetChangelog("server", "2.0"));
+        string changelog = Path.Combine(fixture.Data, "nowhere.txt");
+        Assert.False(nowhere.DownloadChangelog("server", "2.0", changelog));
+        Assert.False(File.Exists(changelog));
         Assert.Null(nowhere.DownloadPacket("server", "2.0"));
     }
 }

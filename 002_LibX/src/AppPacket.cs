@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using LibX.FileOperation;
 
@@ -83,6 +84,10 @@ namespace LibX {
             if (BaseUrl != null || ProductName != null) {
                 try {
                     var webPage = GetChangelog(subProductName, version);
+                    if (webPage == null) {
+                        return false;
+                    }
+
                     File.WriteAllText(destFilePath, webPage);
 
                     return true;
@@ -210,6 +215,7 @@ namespace LibX {
                 var matches2 = r2.Matches(_webPage);
                 if (matches.Count != 0) {
                     int i = 0;
+                    bool found = false;
                     var pNames = matches.Cast<Match>().Select(match => match.Value).ToArray();
                     foreach (var pName in pNames) {
                         var p = pName.Split(new[] {"<" + subProductName + " name>", "</" + subProductName + " name>"},
@@ -220,6 +226,7 @@ namespace LibX {
                             if (p[0].Replace(new FileInfo(p[0]).Extension, "") == packetName
                                 && new FileInfo(p[0]).Extension == ".zip") //if package name match
                             {
+                                found = true;
                                 break;
                             }
                         }
@@ -230,7 +237,7 @@ namespace LibX {
                                                                                             " size>"},
                         System.StringSplitOptions.RemoveEmptyEntries);
 
-                    if (pSize.Length != 0) {
+                    if (found && pSize.Length != 0) {
                         size = long.Parse(pSize[0]);
                     }
                 }
@@ -249,21 +256,25 @@ namespace LibX {
                     var tempPath = Path.GetTempFileName();
                     tempPath = Path.ChangeExtension(tempPath, "zip");
                     long size = GetPacketSize(subProductName, packetName);
+                    Task download;
                     if (BaseUrl.EndsWith("/")) {
-                        webClient.DownloadFileTaskAsync(
+                        download = webClient.DownloadFileTaskAsync(
                             BaseUrl + ProductName + "/" + subProductName + "/" + packetName + ".zip", tempPath);
                     }
                     else {
-                        webClient.DownloadFileTaskAsync(
+                        download = webClient.DownloadFileTaskAsync(
                             BaseUrl + "/" + ProductName + "/" + subProductName + "/" + packetName + ".zip", tempPath);
                     }
 
                     _downloadPacketPercentage = 0;
-                    while (_downloadPacketPercentage != 100) {
+                    while (!download.IsCompleted) {
                         var fileInfo = new FileInfo(tempPath);
                         _downloadPacketPercentage = (int) ((fileInfo.Length * 100) / size);
                         Thread.Sleep(10);
                     }
+
+                    download.Wait(); //a failed download throws here
+                    _downloadPacketPercentage = 100;
 
                     return tempPath;
                 }
@@ -290,21 +301,25 @@ namespace LibX {
                     var tempPath = Path.GetTempFileName();
                     tempPath = Path.ChangeExtension(tempPath, "zip");
                     long size = GetPacketSize(subProductName, packetName);
+                    Task download;
                     if (BaseUrl.EndsWith("/")) {
-                        webClient.DownloadFileTaskAsync(
+                        download = webClient.DownloadFileTaskAsync(
                             BaseUrl + ProductName + "/" + subProductName + "/" + packetName + ".zip", tempPath);
                     }
                     else {
-                        webClient.DownloadFileTaskAsync(
+                        download = webClient.DownloadFileTaskAsync(
                             BaseUrl + "/" + ProductName + "/" + subProductName + "/" + packetName + ".zip", tempPath);
                     }
 
                     _downloadPacketPercentage = 0;
-                    while (_downloadPacketPercentage != 100) {
+                    while (!download.IsCompleted) {
                         var fileInfo = new FileInfo(tempPath);
                         _downloadPacketPercentage = (int) ((fileInfo.Length * 100) / size);
                         Thread.Sleep(10);
                     }
+
+                    download.Wait(); //a failed download throws here
+                    _downloadPacketPercentage = 100;
 
                     return tempPath;
                 }
