@@ -41,6 +41,9 @@ public class FileTests
         string text = File.ReadAllText(exLog);
         Assert.StartsWith("[ERROR]" + Environment.NewLine, text);
         Assert.Contains("missing", text);
+
+        new Logs { LogMethod = Logs.Method.AtMoment, LogMode = Logs.Mode.Info }.GenerateLog("third", log);
+        Assert.Equal("[INFO]third", File.ReadAllText(log));
     }
 
     [Fact]
@@ -108,5 +111,13 @@ public class FileTests
         Assert.Throws<IOException>(() => copy.CopyDirectory(tree, without, false, false));
         copy.CopyDirectory(tree, without, true, false);
         Assert.Equal("new", File.ReadAllText(Path.Combine(without, "sub/deep/c.txt")));
+
+        // The source's own name also names one of its parents: tree/sub/tree.
+        Write("tree/sub/tree/in/d.txt", "d");
+        string same = Path.Combine(root, "same");
+        copy.CopyDirectory(Path.Combine(tree, "sub/tree"), same);
+        Assert.Equal("d", File.ReadAllText(Path.Combine(same, "tree/in/d.txt")));
+        Assert.Equal(new[] { "tree" }, Directory.GetDirectories(same).Select(Path.GetFileName));
+        Assert.Equal(new[] { "in" }, Directory.GetDirectories(Path.Combine(same, "tree")).Select(Path.GetFileName));
     }
 }

@@ -7,7 +7,7 @@ using System.IO;
 
 namespace LibX {
     public class Logs {
-        private enum Mode {
+        public enum Mode {
             Success,
             Info,
             Warning,
@@ -19,22 +19,26 @@ namespace LibX {
             AtMoment
         }
 
+        public Method LogMethod { get; set; } = Method.Daily;
+
+        public Mode LogMode { get; set; } = Mode.Error;
+
         public void GenerateLog(string content, string file) {
-            if (Enum.IsDefined(typeof(Method), Method.Daily)) {
+            if (LogMethod == Method.Daily) {
                 string mode = "";
-                if (Enum.IsDefined(typeof(Mode), Mode.Success)) {
+                if (LogMode == Mode.Success) {
                     mode = "[SUCCESS]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Info)) {
+                if (LogMode == Mode.Info) {
                     mode = "[INFO]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Warning)) {
+                if (LogMode == Mode.Warning) {
                     mode = "[WARNING]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Error)) {
+                if (LogMode == Mode.Error) {
                     mode = "[ERROR]";
                 }
 
@@ -45,21 +49,21 @@ namespace LibX {
                     File.WriteAllText(file, mode + content);
                 }
             }
-            else if (Enum.IsDefined(typeof(Method), Method.AtMoment)) {
+            else if (LogMethod == Method.AtMoment) {
                 string mode = "";
-                if (Enum.IsDefined(typeof(Mode), Mode.Success)) {
+                if (LogMode == Mode.Success) {
                     mode = "[SUCCESS]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Info)) {
+                if (LogMode == Mode.Info) {
                     mode = "[INFO]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Warning)) {
+                if (LogMode == Mode.Warning) {
                     mode = "[WARNING]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Error)) {
+                if (LogMode == Mode.Error) {
                     mode = "[ERROR]";
                 }
 
@@ -68,26 +72,26 @@ namespace LibX {
         }
 
         public void GenerateLog(Exception ex, string file) {
-            if (Enum.IsDefined(typeof(Method), Method.Daily)) {
+            if (LogMethod == Method.Daily) {
                 string mode = "";
-                if (Enum.IsDefined(typeof(Mode), Mode.Success)) {
+                if (LogMode == Mode.Success) {
                     mode = "[SUCCESS]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Info)) {
+                if (LogMode == Mode.Info) {
                     mode = "[INFO]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Warning)) {
+                if (LogMode == Mode.Warning) {
                     mode = "[WARNING]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Error)) {
+                if (LogMode == Mode.Error) {
                     mode = "[ERROR]";
                 }
 
-                string text = Environment.NewLine + ex.TargetSite.ToString() + Environment.NewLine +
-                              ex.Message.ToString() + Environment.NewLine + ex.Source.ToString();
+                string text = Environment.NewLine + ex.TargetSite?.ToString() + Environment.NewLine +
+                              ex.Message.ToString() + Environment.NewLine + ex.Source?.ToString();
                 if (File.Exists(file)) {
                     File.AppendAllText(file, Environment.NewLine + mode + text);
                 }
@@ -95,26 +99,26 @@ namespace LibX {
                     File.WriteAllText(file, mode + text);
                 }
             }
-            else if (Enum.IsDefined(typeof(Method), Method.AtMoment)) {
+            else if (LogMethod == Method.AtMoment) {
                 string mode = "";
-                if (Enum.IsDefined(typeof(Mode), Mode.Success)) {
+                if (LogMode == Mode.Success) {
                     mode = "[SUCCESS]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Info)) {
+                if (LogMode == Mode.Info) {
                     mode = "[INFO]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Warning)) {
+                if (LogMode == Mode.Warning) {
                     mode = "[WARNING]";
                 }
 
-                if (Enum.IsDefined(typeof(Mode), Mode.Error)) {
+                if (LogMode == Mode.Error) {
                     mode = "[ERROR]";
                 }
 
-                string text = Environment.NewLine + ex.TargetSite.ToString() + Environment.NewLine +
-                              ex.Message.ToString() + Environment.NewLine + ex.Source.ToString();
+                string text = Environment.NewLine + ex.TargetSite?.ToString() + Environment.NewLine +
+                              ex.Message.ToString() + Environment.NewLine + ex.Source?.ToString();
                 File.WriteAllText(file, mode + text);
             }
         }

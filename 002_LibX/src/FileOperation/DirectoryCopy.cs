@@ -82,7 +82,9 @@ namespace LibX.FileOperation
             // Creacion de directorios
             ArrayList cutDirTree = new ArrayList();
 
-            string rootDirectoryInfo = dirInfo.Name;
+            // Position of the root folder among the segments of a full path, so that a parent folder
+            // with the same name as the root is never taken for it.
+            int rootSegment = dirInfo.FullName.TrimEnd('\\', '/').Split(new Char[] { '\\', ':', '/' }).Length - 1;
 
             foreach (string dr in dirs)
             {
@@ -96,18 +98,18 @@ namespace LibX.FileOperation
                     cutDirTree.Add(patch);
                 }
 
-                // Segments before the first one equal to the root folder name are removed; the
-                // root itself is kept only when copyRootDirectory is true. If a parent folder has
-                // the same name as the root, the cut stops there instead.
+                // Segments before the root folder's position are removed; the root itself is kept
+                // only when copyRootDirectory is true.
                 bool findedRootDirInCut = true;
+                int segment = 0;
                 foreach (string patch in patchCutted)
                 {
                     if (findedRootDirInCut != false)
                     {
-                        if (patch == rootDirectoryInfo && copyRootDirectory == true)
+                        if (segment == rootSegment && copyRootDirectory == true)
                         {
                             findedRootDirInCut = false;
-                        }else if (patch == rootDirectoryInfo && copyRootDirectory == false)
+                        }else if (segment == rootSegment && copyRootDirectory == false)
                         {
                             findedRootDirInCut = false;
                             // ArrayList.Remove removes the first equal element, so a repeated
@@ -120,7 +122,7 @@ namespace LibX.FileOperation
                             cutDirTree.Remove(patch); 
                         }
                     }
-
+                    segment++;
                 }
 
                 // Each entry is turned into the running prefix, so "src","a","b" becomes "src\\",
@@ -165,15 +167,16 @@ namespace LibX.FileOperation
                 }
 
                 bool findedRootDirInCut = true;
+                int segment = 0;
                 foreach (string filePatch in filePatchCutted)
                 {
                     if (findedRootDirInCut != false)
                     {
-                        if (filePatch == rootDirectoryInfo && copyRootDirectory == true)
+                        if (segment == rootSegment && copyRootDirectory == true)
                         {
                             findedRootDirInCut = false;
                         }
-                        else if (filePatch == rootDirectoryInfo && copyRootDirectory == false)
+                        else if (segment == rootSegment && copyRootDirectory == false)
                         {
                             findedRootDirInCut = false;
                             cutDirTreeFile.Remove(filePatch);
@@ -184,7 +187,7 @@ namespace LibX.FileOperation
                             cutDirTreeFile.Remove(filePatch);
                         }
                     }
-
+                    segment++;
                 }
 
                 string finalRoute = "";
@@ -213,8 +216,8 @@ namespace LibX.FileOperation
                     }
                 }
 
-                // An empty cut means the file sits in a folder not matched as the root path, and
-                // it is placed directly under destDir.
+                // An empty cut means the file sits in the root folder itself, which is not copied,
+                // and it is placed directly under destDir.
                 if (cutDirTreeFile.Count != 0)
                 {
                     finalRoute += cutDirTreeFile[cutDirTreeFile.Count - 1];
