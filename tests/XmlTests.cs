@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -27,6 +28,12 @@ public class XmlTests
         Assert.Null(XLinq.SearchValueInAttribute(Servers, "port", XDocument.Parse(Config)));
         Assert.Equal(new[] { "server", "server", "empty", "list" }, XLinq.GetNodesName(new[] { "config" }, file));
         Assert.Equal(new[] { "x", "y", "z" }, XLinq.ReturnNodes(Items, file).Select(e => e.Value));
+
+        File.WriteAllText(file, "<a><!--note--><b />text<c /></a>");
+        Assert.Equal(new[] { "b", "c" }, XLinq.GetNodesName(new[] { "a" }, file));
+        Assert.Equal(new[] { "b", "c" }, XLinq.GetNodesName(new[] { "a" }, XDocument.Load(file)));
+        Assert.Equal(new[] { "b", "c" }, XLinq.GetNodesName(new List<string> { "a" }, file));
+        Assert.Equal(new[] { "b", "c" }, XLinq.GetNodesName(new List<string> { "a" }, XDocument.Load(file)));
     }
 
     [Fact]
@@ -60,19 +67,38 @@ public class XmlTests
         Assert.Equal(new[] { "x" }, XLinq.ReturnNodes(Items, doc).Select(e => e.Value));
     }
 
+    // Two defines and another element on one line, a name used as text and as attributes, a value ("1") inside 2021.
+    static void DefinesAreSubstitutedAndRestored(Func<string, XDocument> compile, Func<string, string> saveText, Func<XDocument, string> saveDocument)
+    {
+        string content = "<root><define varName=\"PORT\" value=\"8080\"/><define varName=\"ONE\" value=\"1\"/><empty />\n" +
+            "<port>\"PORT\"</port>\n<server port=\"PORT\" count=\"ONE\" />\n<year>2021</year>\n</root>";
+        XDocument doc = compile(content);
+        Assert.Equal("8080", doc.Root.Element("port").Value);
+        Assert.Equal("8080", doc.Root.Element("server").Attribute("port").Value);
+        Assert.NotNull(doc.Root.Element("empty"));
+        Assert.Null(doc.Root.Element("define"));
+
+        string saved = saveText(doc.ToString());
+        Assert.Equal(saved, saveDocument(doc));
+        Assert.Contains("<port>\"PORT\"</port>", saved);
+        Assert.Contains("<server port=\"PORT\" count=\"ONE\" />", saved);
+        Assert.Contains("<year>2021</year>", saved);
+        Assert.Equal(doc.ToString(), compile(saved).ToString());
+    }
+
     [Fact]
     public void PreProcessorsDefineIncludeAndRestore()
     {
-        string content = "<root>\n<define varName=\"PORT\" value=\"8080\"/>\n<port>\"PORT\"</port>\n</root>";
         var pre = new XmlPreProcessors();
-        XDocument doc = pre.CompileDefine(content);
-        Assert.Equal("8080", doc.Root.Element("port").Value);
-        Assert.Null(doc.Root.Element("define"));
-        Assert.Contains("<port>\"PORT\"</port>", pre.SavePreProcessFile(doc));
-        Assert.Equal("8080", new PreProcess().CompileDefine(content).Root.Element("port").Value);
+        DefinesAreSubstitutedAndRestored(pre.CompileDefine, pre.SavePreProcessFile, pre.SavePreProcessFile);
+        var older = new PreProcess();
+        DefinesAreSubstitutedAndRestored(older.CompileDefine, older.SavePreProcessFile, older.SavePreProcessFile);
 
+        string other = file + ".more";
         File.WriteAllText(file, "<part>in</part>");
-        XDocument included = pre.CompileInclude("<root>\n<include file=\"" + file + "\"/>\n</root>");
-        Assert.Equal("in", included.Root.Element("part").Value);
+        File.WriteAllText(other, "<more>on</more>");
+        string includes = "<root><include file=\"" + file + "\"/><include file=\"" + other + "\"/></root>";
+        foreach (XDocument included in new[] { pre.CompileInclude(includes), older.CompileInclude(includes) })
+            Assert.Equal(new[] { "in", "on" }, included.Root.Elements().Select(e => e.Value));
     }
 }

@@ -24,7 +24,7 @@ namespace LibX.Xml
             Defines = new List<string>();
             DefinesValues = new List<string>();
             DefinesVarNames = new List<string>();
-            regex = new Regex("\\<" + "define" + "([^)].*)" + "\\/>");
+            regex = new Regex("\\<" + "define" + "([^)].*?)" + "\\/>");
             MC = regex.Matches(content);
             int count = MC.Count;
             for (int i = 0; i <= count - 1; i++)
@@ -41,6 +41,7 @@ namespace LibX.Xml
                 DefinesValues.Add(Value.Value.Replace("\"", ""));
 
                 content = content.Replace(MC[i].Value, "");
+                content = content.Replace("=" + VAR.Value, "=" + Value.Value);
                 content = content.Replace(VAR.Value, Value.Value.Replace("\"", ""));
             }
             return XDocument.Parse(content);
@@ -51,7 +52,7 @@ namespace LibX.Xml
             MatchCollection MC;
             Includes = new List<string>();
             IncludesContent = new List<string>();
-            regex = new Regex("\\<" + "include" + "([^)].*)" + "\\/>");
+            regex = new Regex("\\<" + "include" + "([^)].*?)" + "\\/>");
             MC = regex.Matches(content);
             int count = MC.Count;
             for (int i = 0; i <= count - 1; i++)
@@ -62,7 +63,7 @@ namespace LibX.Xml
                 File = Regex.Match(File.Value, "\"[^\"]*\"");
 
                 IncludesContent.Add( System.IO.File.ReadAllText(File.Value.Replace("\"", "")));
-                content = content.Replace(MC[i].Value, "");
+                content = content.Replace(MC[i].Value, IncludesContent[i]);
             }
             return XDocument.Parse(content);
         }
@@ -76,9 +77,10 @@ namespace LibX.Xml
 
             for (int i = 0; i <= DefinesValues.Count - 1; i++)
             {
-                content = content.Replace(DefinesValues[i], DefinesVarNames[i]);
+                content = content.Replace("=\"" + DefinesValues[i] + "\"", "=" + DefinesVarNames[i]);
+                content = Regex.Replace(content, "(?<!\\w)" + Regex.Escape(DefinesValues[i]) + "(?!\\w)", match => DefinesVarNames[i]);
             }
-            return content;
+            return defines + content;
         }
         public string SavePreProcessFile(XDocument xmlFile)
         {
@@ -91,9 +93,10 @@ namespace LibX.Xml
 
             for (int i = 0; i <= DefinesValues.Count - 1; i++)
             {
-                content = content.Replace(DefinesValues[i], DefinesVarNames[i]);
+                content = content.Replace("=\"" + DefinesValues[i] + "\"", "=" + DefinesVarNames[i]);
+                content = Regex.Replace(content, "(?<!\\w)" + Regex.Escape(DefinesValues[i]) + "(?!\\w)", match => DefinesVarNames[i]);
             }
-            return content;
+            return defines + content;
         }
     }
 }

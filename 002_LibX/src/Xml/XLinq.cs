@@ -298,7 +298,7 @@ namespace LibX.Xml
         }
 
         /// <summary>
-        /// Lists the names of the child nodes of every element at the path, in document order.
+        /// Lists the names of the child elements of every element at the path, in document order.
         /// Children of different matches are appended into one list, so names can repeat.
         /// Name.ToString() gives "{namespace}local" for namespaced elements.
         /// </summary>
@@ -318,10 +318,8 @@ namespace LibX.Xml
                     search = search.Elements(item);
                 }
             }
-            // Nodes() returns every child node, not only elements, and the foreach casts each one
-            // to XElement. The matched elements are therefore expected to contain only element
-            // children, with no text or comments.
-            foreach (XElement item in search.Nodes())
+            // Elements() skips the text and comments beside the child elements.
+            foreach (XElement item in search.Elements())
             {
                 nNodes.Add(item.Name.ToString());
             }
@@ -351,7 +349,7 @@ namespace LibX.Xml
                     search = search.Elements(item);
                 }
             }
-            foreach (XElement item in search.Nodes())
+            foreach (XElement item in search.Elements())
             {
                 nNodes.Add(item.Name.ToString());
             }
@@ -381,7 +379,7 @@ namespace LibX.Xml
                     search = search.Elements(item);
                 }
             }
-            foreach (XElement item in search.Nodes())
+            foreach (XElement item in search.Elements())
             {
                 nNodes.Add(item.Name.ToString());
             }
@@ -411,7 +409,7 @@ namespace LibX.Xml
                     search = search.Elements(item);
                 }
             }
-            foreach (XElement item in search.Nodes())
+            foreach (XElement item in search.Elements())
             {
                 nNodes.Add(item.Name.ToString());
             }

@@ -51,7 +51,7 @@ namespace LibX.Xml {
             Defines = new List<string>();
             DefinesValues = new List<string>();
             DefinesVarNames = new List<string>();
-            Regex regex = new Regex("\\<define([^)].*)\\/>");
+            Regex regex = new Regex("\\<define([^)].*?)\\/>");
             var matches = regex.Matches(content);
             int matchesCount = matches.Count;
             for (int i = 0; i <= matchesCount - 1; i++) {
@@ -64,6 +64,8 @@ namespace LibX.Xml {
                 DefinesVarNames.Add(varName.Value);
                 DefinesValues.Add(value.Value.Replace("\"", ""));
                 content = content.Replace(matches[i].Value, "");
+                // A name standing as an attribute value keeps the quotes of the attribute.
+                content = content.Replace("=" + varName.Value, "=" + value.Value);
                 content = content.Replace(varName.Value, value.Value.Replace("\"", ""));
             }
 
@@ -78,7 +80,7 @@ namespace LibX.Xml {
         public XDocument CompileInclude(string content) {
             Includes = new List<string>();
             IncludesContent = new List<string>();
-            Regex regex = new Regex("\\<include([^)].*)\\/>");
+            Regex regex = new Regex("\\<include([^)].*?)\\/>");
             var matches = regex.Matches(content);
             int matchesCount = matches.Count;
             for (int i = 0; i <= matchesCount - 1; i++) {
@@ -95,7 +97,7 @@ namespace LibX.Xml {
         }
 
         /// <summary>
-        ///     Restore the define variable names in the XML content.
+        ///     Restore the define variable names in the XML content, with the defines put back in front.
         /// </summary>
         /// <param name="file">XML content</param>
         /// <returns>content string</returns>
@@ -108,14 +110,17 @@ namespace LibX.Xml {
 
             int length = DefinesValues.Count - 1;
             for (int i = 0; i <= length; i++) {
-                content = content.Replace(DefinesValues[i], DefinesVarNames[i]);
+                // A value is restored as a whole attribute value or as a whole word, never inside a
+                // longer number or name.
+                content = content.Replace("=\"" + DefinesValues[i] + "\"", "=" + DefinesVarNames[i]);
+                content = Regex.Replace(content, "(?<!\\w)" + Regex.Escape(DefinesValues[i]) + "(?!\\w)", match => DefinesVarNames[i]);
             }
 
-            return content;
+            return definesToAdd + content;
         }
 
         /// <summary>
-        ///     Restore the define variable names in the XML document.
+        ///     Restore the define variable names in the XML document, with the defines put back in front.
         /// </summary>
         /// <param name="xmlFile">XML file</param>
         /// <returns>content string</returns>
@@ -128,10 +133,13 @@ namespace LibX.Xml {
 
             int length = DefinesValues.Count - 1;
             for (int i = 0; i <= length; i++) {
-                content = content.Replace(DefinesValues[i], DefinesVarNames[i]);
+                // A value is restored as a whole attribute value or as a whole word, never inside a
+                // longer number or name.
+                content = content.Replace("=\"" + DefinesValues[i] + "\"", "=" + DefinesVarNames[i]);
+                content = Regex.Replace(content, "(?<!\\w)" + Regex.Escape(DefinesValues[i]) + "(?!\\w)", match => DefinesVarNames[i]);
             }
 
-            return content;
+            return definesToAdd + content;
         }
     }
 }
