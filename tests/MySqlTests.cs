@@ -54,6 +54,8 @@ public class MySqlTests
 
         MySqlQuery auto = Query(autoConnect: true);
         Assert.Single((List<object[]>)auto.ExecQuery("SELECT id FROM people", false, true));
+        Assert.Equal(true, auto.ExecQuery("UPDATE people SET name = 'di'"));
+        Assert.Equal("di", ((List<object[]>)auto.ExecQuery("SELECT name FROM people"))[0][0]);
         auto.AutoConnect = false;
         auto.CloseConnection();
     }

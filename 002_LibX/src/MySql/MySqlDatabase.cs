@@ -97,10 +97,14 @@ namespace LibX.MySql
                 // MySqlBackup works through a command bound to the open connection; the empty
                 // command text is never executed by this code.
                 MySqlBackup backup = new MySqlBackup(new MySqlCommand("", connection));
-                // If the export throws, CloseConnection is skipped and the connection stays open,
-                // so the next OpenConnection on this instance fails.
-                backup.ExportToFile(file);
-                CloseConnection();
+                try
+                {
+                    backup.ExportToFile(file);
+                }
+                finally
+                {
+                    CloseConnection();
+                }
                 return true;
             }
             return false;
@@ -115,8 +119,15 @@ namespace LibX.MySql
             if(OpenConnection() == true)
             {
                 MySqlBackup backup = new MySqlBackup(new MySqlCommand("", connection));
-                string database = backup.ExportToString();
-                CloseConnection();
+                string database;
+                try
+                {
+                    database = backup.ExportToString();
+                }
+                finally
+                {
+                    CloseConnection();
+                }
                 return database;
             }
             // null means the connection could not be opened, which callers must tell apart from an
@@ -134,10 +145,15 @@ namespace LibX.MySql
             if(OpenConnection() == true)
             {
                 MySqlBackup backup = new MySqlBackup(new MySqlCommand("", connection));
-                // Import runs the script against the connection's current database; a failure here
-                // leaves the connection open just like the export path.
-                backup.ImportFromFile(file);
-                CloseConnection();
+                // Import runs the script against the connection's current database.
+                try
+                {
+                    backup.ImportFromFile(file);
+                }
+                finally
+                {
+                    CloseConnection();
+                }
                 return true;
             }
             return false;
@@ -153,8 +169,14 @@ namespace LibX.MySql
             if(OpenConnection() == true)
             {
                 MySqlBackup backup = new MySqlBackup(new MySqlCommand("", connection));
-                backup.ImportFromString(database);
-                CloseConnection();
+                try
+                {
+                    backup.ImportFromString(database);
+                }
+                finally
+                {
+                    CloseConnection();
+                }
                 return true;
             }
             return false;

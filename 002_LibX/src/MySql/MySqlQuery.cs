@@ -109,9 +109,10 @@ namespace LibX.MySql
         /// <returns>Resultado de la operacion.</returns>
         public object ExecQuery(string query, bool putSchemaInfo = false, bool connectionExists = false)
         {
-            // With connectionExists true the caller owns the open connection and it is never
-            // closed here; with false, each call opens and closes its own.
-            if (connectionExists == true)
+            // With connectionExists true, or with AutoConnect (whose loop keeps the connection
+            // open), the open connection is used and never closed here; otherwise each call opens
+            // and closes its own.
+            if (connectionExists == true || AutoConnect)
             {
                 // The first of INSERT, SELECT or UPDATE found anywhere in the text decides the
                 // path, even inside a name or string; text with none of them gives "" and runs as
@@ -136,13 +137,12 @@ namespace LibX.MySql
                 }
                 else
                 {
+                    MySqlDataReader dataReader = null;
                     try
                     {
                         _schema = new List<string>();
                         MySqlCommand command = new MySqlCommand(query, connection);
-                        // The reader is not disposed on the error path, so a failure after this
-                        // line can leave it open and block later commands on the same connection.
-                        MySqlDataReader dataReader = command.ExecuteReader();
+                        dataReader = command.ExecuteReader();
                         List<object[]> Rows = new List<object[]>();
 
                         // Se rellena el schema de la consulta obteniendo los datos de la columnas de la extraccion.
@@ -183,12 +183,14 @@ namespace LibX.MySql
                     }
                     catch(Exception)
                     {
+                        // Closing the reader frees the connection for the caller's later commands.
+                        dataReader?.Close();
                         return false;
                     }
                 }
             }
 
-            // Reached only when connectionExists is false; if opening fails the method returns
+            // Reached only when connectionExists and AutoConnect are false; if opening fails it returns
             // false with no query run.
             if (OpenConnection() == true)
             {
