@@ -73,12 +73,11 @@ namespace LibX.Xml
         {
             string value = "";
             IEnumerable<XElement> search = null;
-            XDocument myFile = file;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = file.Elements(item);
                 }
                 else
                 {
@@ -133,12 +132,11 @@ namespace LibX.Xml
         {
             string value = "";
             IEnumerable<XElement> search = null;
-            XDocument myFile = file;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = file.Elements(item);
                 }
                 else
                 {
@@ -210,13 +208,12 @@ namespace LibX.Xml
         public static string SearchValueInAttribute(string[] nodes, string attribute, XDocument file)
         {
             string value = "";
-            XDocument myFile = file;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = file.Elements(item);
                 }
                 else
                 {
@@ -272,13 +269,12 @@ namespace LibX.Xml
         public static string SearchValueInAttribute(List<string> nodes, string attribute, XDocument file)
         {
             string value = "";
-            XDocument myFile = file;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = file.Elements(item);
                 }
                 else
                 {
@@ -336,13 +332,12 @@ namespace LibX.Xml
         public static List<string> GetNodesName(string[] nodes, XDocument xmlFile)
         {
             List<string> nNodes = new List<string>();
-            XDocument myfile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myfile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -396,13 +391,12 @@ namespace LibX.Xml
         public static List<string> GetNodesName(List<string> nodes, XDocument xmlFile)
         {
             List<string> nNodes = new List<string>();
-            XDocument myfile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myfile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -455,13 +449,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument SetValueInNode(string[] nodes, string value, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -472,7 +465,7 @@ namespace LibX.Xml
             {
                 item.SetValue(value);
             }
-            return myFile;
+            return xmlFile;
             
         }
         
@@ -507,13 +500,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument SetValueInNode(List<string> nodes, string value, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -524,7 +516,7 @@ namespace LibX.Xml
             {
                 item.SetValue(value);
             }
-            return myFile;
+            return xmlFile;
             
         }
 
@@ -560,13 +552,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument SetValueInAttribute(string[] nodes, string attribute, string value, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -577,7 +568,7 @@ namespace LibX.Xml
             {
                 item.Attribute(attribute).SetValue(value);
             }
-            return myFile;
+            return xmlFile;
            
         }
 
@@ -612,13 +603,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument SetValueInAttribute(List<string> nodes, string attribute, string value, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -629,7 +619,7 @@ namespace LibX.Xml
             {
                 item.Attribute(attribute).SetValue(value);
             }
-            return myFile;
+            return xmlFile;
 
         }
 
@@ -669,13 +659,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument RemoveNode(string[] nodes,XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -687,7 +676,7 @@ namespace LibX.Xml
                 item.Remove();
                 break;
             }
-            return myFile;
+            return xmlFile;
         }
 
         /// <summary>
@@ -721,13 +710,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument RemoveNode(List<string> nodes, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -739,7 +727,7 @@ namespace LibX.Xml
                 item.Remove();
                 break;
             }
-            return myFile;
+            return xmlFile;
         }
 
         /// <summary>
@@ -784,13 +772,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument RemoveNode(string[] nodes, int index, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -807,7 +794,7 @@ namespace LibX.Xml
                 }
                 x++;
             }
-            return myFile;
+            return xmlFile;
         }
 
         /// <summary>
@@ -846,13 +833,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument RemoveNode(List<string> nodes, int index, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -869,7 +855,7 @@ namespace LibX.Xml
                 }
                 x++;
             }
-            return myFile;
+            return xmlFile;
         }
 
         /// <summary>
@@ -909,13 +895,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument RemoveNodeWithValue(string[] nodes, string value, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -930,7 +915,7 @@ namespace LibX.Xml
                     break;
                 }
             }
-            return myFile;
+            return xmlFile;
         }
 
         /// <summary>
@@ -967,13 +952,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument RemoveNodeWithValue(List<string> nodes, string value, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -988,7 +972,7 @@ namespace LibX.Xml
                     break;
                 }
             }
-            return myFile;
+            return xmlFile;
         }
 
         /// <summary>
@@ -1027,13 +1011,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument RemoveNodeWithAttribute(string[] nodes, string attribute, string value, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -1048,7 +1031,7 @@ namespace LibX.Xml
                     break;
                 }
             }
-            return myFile;
+            return xmlFile;
         }
 
         /// <summary>
@@ -1085,13 +1068,12 @@ namespace LibX.Xml
         /// </summary>
         public static XDocument RemoveNodeWithAttribute(List<string> nodes, string attribute, string value, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -1106,7 +1088,7 @@ namespace LibX.Xml
                     break;
                 }
             }
-            return myFile;
+            return xmlFile;
         }
 
         /// <summary>
@@ -1139,13 +1121,12 @@ namespace LibX.Xml
         /// </summary>
         public static List<XElement> ReturnNodes(string[] nodes, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
@@ -1184,13 +1165,12 @@ namespace LibX.Xml
         /// </summary>
         public static IEnumerable<XElement> ReturnNodesEnum(string[] nodes, XDocument xmlFile)
         {
-            XDocument myFile = xmlFile;
             IEnumerable<XElement> search = null;
             foreach (string item in nodes)
             {
                 if (search == null)
                 {
-                    search = myFile.Elements(item);
+                    search = xmlFile.Elements(item);
                 }
                 else
                 {
