@@ -91,7 +91,7 @@ namespace LibX {
                 }
 
                 string text = Environment.NewLine + ex.TargetSite?.ToString() + Environment.NewLine +
-                              ex.Message.ToString() + Environment.NewLine + ex.Source?.ToString();
+                              ex.Message + Environment.NewLine + ex.Source;
                 if (File.Exists(file)) {
                     File.AppendAllText(file, Environment.NewLine + mode + text);
                 }
@@ -118,7 +118,7 @@ namespace LibX {
                 }
 
                 string text = Environment.NewLine + ex.TargetSite?.ToString() + Environment.NewLine +
-                              ex.Message.ToString() + Environment.NewLine + ex.Source?.ToString();
+                              ex.Message + Environment.NewLine + ex.Source;
                 File.WriteAllText(file, mode + text);
             }
         }

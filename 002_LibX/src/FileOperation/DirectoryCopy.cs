@@ -235,14 +235,14 @@ namespace LibX.FileOperation
                 {
                     if (File.Exists(finalRoute + forFile.Name) && replace != false)
                     {
-                        File.Delete(finalRoute + forFile.Name.ToString());
-                        forFile.CopyTo(finalRoute + forFile.Name.ToString());
+                        File.Delete(finalRoute + forFile.Name);
+                        forFile.CopyTo(finalRoute + forFile.Name);
                     }
                     else
                     {
                         // Without replace, an existing target makes CopyTo throw and stops the
                         // whole copy midway.
-                        forFile.CopyTo(finalRoute + forFile.Name.ToString());
+                        forFile.CopyTo(finalRoute + forFile.Name);
                     }
                 }
                 cutDirTreeFile.Clear();

@@ -57,10 +57,10 @@ namespace LibX.Xml {
             for (int i = 0; i <= matchesCount - 1; i++) {
                 Percent = i * 100 / matchesCount;
                 Defines.Add(matches[i].Value);
-                var varName = System.Text.RegularExpressions.Regex.Match(matches[i].Value, "varName=\"[^\"]*\"");
-                varName = System.Text.RegularExpressions.Regex.Match(varName.Value, "\"[^\"]*\"");
-                var value = System.Text.RegularExpressions.Regex.Match(matches[i].Value, "value=\"[^\"]*\"");
-                value = System.Text.RegularExpressions.Regex.Match(value.Value, "\"[^\"]*\"");
+                var varName = Regex.Match(matches[i].Value, "varName=\"[^\"]*\"");
+                varName = Regex.Match(varName.Value, "\"[^\"]*\"");
+                var value = Regex.Match(matches[i].Value, "value=\"[^\"]*\"");
+                value = Regex.Match(value.Value, "\"[^\"]*\"");
                 DefinesVarNames.Add(varName.Value);
                 DefinesValues.Add(value.Value.Replace("\"", ""));
                 content = content.Replace(matches[i].Value, "");
