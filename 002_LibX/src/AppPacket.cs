@@ -211,8 +211,8 @@ namespace LibX {
 
                 Regex r = new Regex("(\\<" + subProductName + " name[^\\<]+\\</" + subProductName + " name>)");
                 var matches = r.Matches(_webPage);
-                Regex r2 = new Regex("(\\<" + subProductName + " size[^\\<]+\\</" + subProductName + " size>)");
-                var matches2 = r2.Matches(_webPage);
+                Regex sizeRegex = new Regex("(\\<" + subProductName + " size[^\\<]+\\</" + subProductName + " size>)");
+                var sizeMatches = sizeRegex.Matches(_webPage);
                 if (matches.Count != 0) {
                     int i = 0;
                     bool found = false;
@@ -232,7 +232,7 @@ namespace LibX {
                         }
                     }
 
-                    var pSizes = matches2.Cast<Match>().Select(match => match.Value).ToArray();
+                    var pSizes = sizeMatches.Cast<Match>().Select(match => match.Value).ToArray();
                     var pSize = pSizes[i - 1].Split(new[] {"<" + subProductName + " size>", "</" + subProductName +
                                                                                             " size>"},
                         System.StringSplitOptions.RemoveEmptyEntries);
@@ -339,11 +339,11 @@ namespace LibX {
                         File.Delete(file);
                     }
 
-                    var e = Directory.GetDirectories(outputServer, "*.*", SearchOption.AllDirectories)
+                    var leftoverDirs = Directory.GetDirectories(outputServer, "*.*", SearchOption.AllDirectories)
                             .ToList();
-                    e.Reverse();
-                    foreach (var subDirs in e) {
-                        Directory.Delete(subDirs);
+                    leftoverDirs.Reverse();
+                    foreach (var leftoverDir in leftoverDirs) {
+                        Directory.Delete(leftoverDir);
                     }
 
                     Directory.Delete(outputServer);
@@ -375,17 +375,17 @@ namespace LibX {
                         File.Delete(file);
                     }
 
-                    var e = Directory.GetDirectories(outputServer, "*.*", SearchOption.AllDirectories)
+                    var leftoverDirs = Directory.GetDirectories(outputServer, "*.*", SearchOption.AllDirectories)
                             .ToList();
-                    e.Reverse();
-                    foreach (var subDirs in e) {
-                        Directory.Delete(subDirs);
+                    leftoverDirs.Reverse();
+                    foreach (var leftoverDir in leftoverDirs) {
+                        Directory.Delete(leftoverDir);
                     }
 
                     Directory.Delete(outputServer);
                 }
 
-                System.IO.Compression.ZipFile.ExtractToDirectory(packetPath, new FileInfo(packetPath).DirectoryName);
+                ZipFile.ExtractToDirectory(packetPath, new FileInfo(packetPath).DirectoryName);
 
                 string[] fileExceptions = new string[0];
                 if (File.Exists(outputServer + "\\fileExceptions.txt")) {
@@ -395,8 +395,8 @@ namespace LibX {
                 //Delete the old files, except the ones in fileExceptions.txt
                 var outputServerFiles = Directory.GetFiles(outputServer, "*.*", SearchOption.AllDirectories);
                 foreach (var file in currentServerFiles) {
-                    foreach (var file2 in outputServerFiles) {
-                        if (new FileInfo(file2).Name == new FileInfo(file).Name
+                    foreach (var outputFile in outputServerFiles) {
+                        if (new FileInfo(outputFile).Name == new FileInfo(file).Name
                             && !fileExceptions.Any(new FileInfo(file).Name
                                 .Contains))
                         {
@@ -417,20 +417,20 @@ namespace LibX {
                 var outputServerDirs = Directory.GetDirectories(outputServer, "*.*", SearchOption.AllDirectories)
                         .ToList();
                 outputServerDirs.Reverse();
-                foreach (var dirs in currentServerDirs) {
+                foreach (var currentDir in currentServerDirs) {
                     foreach (var dir in outputServerDirs) {
-                        if (new DirectoryInfo(dir).Name == new DirectoryInfo(dirs).Name
-                            && Directory.GetFiles(dirs).Length == 0) //only if the dir dont have files
+                        if (new DirectoryInfo(dir).Name == new DirectoryInfo(currentDir).Name
+                            && Directory.GetFiles(currentDir).Length == 0) //only if the dir dont have files
                         {
-                            Directory.Delete(dirs);
+                            Directory.Delete(currentDir);
                             break;
                         }
                     }
 
-                    if (Directory.Exists(dirs)
-                        && Directory.GetFiles(dirs).Length == 0) //some dirs dont match, but need to be deleted
+                    if (Directory.Exists(currentDir)
+                        && Directory.GetFiles(currentDir).Length == 0) //some dirs dont match, but need to be deleted
                     {
-                        Directory.Delete(dirs);
+                        Directory.Delete(currentDir);
                     }
                 }
 

@@ -48,7 +48,7 @@ namespace Uni_Launcher_Server_Main
                     return false;
 
                 xAesService = new AesCrypto(SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes("REPLACE_WITH_KEY_PASSPHRASE")), Encoding.UTF8.GetBytes("REPLACE_WITH_IV!"), CipherMode.CBC);
-                byte[] b_bytes = xAesService.AesCrypt(sFileOpen);
+                byte[] cryptedBytes = xAesService.AesCrypt(sFileOpen);
 
                 SaveDialog = new SaveFileDialog
                 {
@@ -63,7 +63,7 @@ namespace Uni_Launcher_Server_Main
                 else
                     return false;
 
-                File.WriteAllBytes(sFileSave, b_bytes);
+                File.WriteAllBytes(sFileSave, cryptedBytes);
 
                 Console.WriteLine("Cryptage terminé" + Environment.NewLine);
 
