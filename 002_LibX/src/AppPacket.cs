@@ -297,31 +297,7 @@ namespace LibX {
 
                     string packetName = GetVersions(earseCache)[index];
 
-                    WebClient webClient = new WebClient();
-                    var tempPath = Path.GetTempFileName();
-                    tempPath = Path.ChangeExtension(tempPath, "zip");
-                    long size = GetPacketSize(subProductName, packetName);
-                    Task download;
-                    if (BaseUrl.EndsWith("/")) {
-                        download = webClient.DownloadFileTaskAsync(
-                            BaseUrl + ProductName + "/" + subProductName + "/" + packetName + ".zip", tempPath);
-                    }
-                    else {
-                        download = webClient.DownloadFileTaskAsync(
-                            BaseUrl + "/" + ProductName + "/" + subProductName + "/" + packetName + ".zip", tempPath);
-                    }
-
-                    _downloadPacketPercentage = 0;
-                    while (!download.IsCompleted) {
-                        var fileInfo = new FileInfo(tempPath);
-                        _downloadPacketPercentage = (int) ((fileInfo.Length * 100) / size);
-                        Thread.Sleep(10);
-                    }
-
-                    download.Wait(); //a failed download throws here
-                    _downloadPacketPercentage = 100;
-
-                    return tempPath;
+                    return DownloadPacket(subProductName, packetName);
                 }
                 catch {
                     return null;
