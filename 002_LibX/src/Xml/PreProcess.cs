@@ -84,19 +84,7 @@ namespace LibX.Xml
         }
         public string SavePreProcessFile(XDocument xmlFile)
         {
-            string content = xmlFile.ToString();
-            string defines = "";
-            foreach (string d in this.Defines)
-            {
-                defines += d;
-            }
-
-            for (int i = 0; i <= DefinesValues.Count - 1; i++)
-            {
-                content = content.Replace("=\"" + DefinesValues[i] + "\"", "=" + DefinesVarNames[i]);
-                content = Regex.Replace(content, "(?<!\\w)" + Regex.Escape(DefinesValues[i]) + "(?!\\w)", match => DefinesVarNames[i]);
-            }
-            return defines + content;
+            return SavePreProcessFile(xmlFile.ToString());
         }
     }
 }

@@ -125,21 +125,7 @@ namespace LibX.Xml {
         /// <param name="xmlFile">XML file</param>
         /// <returns>content string</returns>
         public string SavePreProcessFile(XDocument xmlFile) {
-            string content = xmlFile.ToString();
-            string definesToAdd = "";
-            foreach (var define in Defines) {
-                definesToAdd += define;
-            }
-
-            int length = DefinesValues.Count - 1;
-            for (int i = 0; i <= length; i++) {
-                // A value is restored as a whole attribute value or as a whole word, never inside a
-                // longer number or name.
-                content = content.Replace("=\"" + DefinesValues[i] + "\"", "=" + DefinesVarNames[i]);
-                content = Regex.Replace(content, "(?<!\\w)" + Regex.Escape(DefinesValues[i]) + "(?!\\w)", match => DefinesVarNames[i]);
-            }
-
-            return definesToAdd + content;
+            return SavePreProcessFile(xmlFile.ToString());
         }
     }
 }
