@@ -24,24 +24,24 @@ namespace LibX {
         public Mode LogMode { get; set; } = Mode.Error;
 
         public void GenerateLog(string content, string file) {
+            string mode = "";
+            if (LogMode == Mode.Success) {
+                mode = "[SUCCESS]";
+            }
+
+            if (LogMode == Mode.Info) {
+                mode = "[INFO]";
+            }
+
+            if (LogMode == Mode.Warning) {
+                mode = "[WARNING]";
+            }
+
+            if (LogMode == Mode.Error) {
+                mode = "[ERROR]";
+            }
+
             if (LogMethod == Method.Daily) {
-                string mode = "";
-                if (LogMode == Mode.Success) {
-                    mode = "[SUCCESS]";
-                }
-
-                if (LogMode == Mode.Info) {
-                    mode = "[INFO]";
-                }
-
-                if (LogMode == Mode.Warning) {
-                    mode = "[WARNING]";
-                }
-
-                if (LogMode == Mode.Error) {
-                    mode = "[ERROR]";
-                }
-
                 if (File.Exists(file)) {
                     File.AppendAllText(file, Environment.NewLine + mode + content);
                 }
@@ -50,77 +50,13 @@ namespace LibX {
                 }
             }
             else if (LogMethod == Method.AtMoment) {
-                string mode = "";
-                if (LogMode == Mode.Success) {
-                    mode = "[SUCCESS]";
-                }
-
-                if (LogMode == Mode.Info) {
-                    mode = "[INFO]";
-                }
-
-                if (LogMode == Mode.Warning) {
-                    mode = "[WARNING]";
-                }
-
-                if (LogMode == Mode.Error) {
-                    mode = "[ERROR]";
-                }
-
                 File.WriteAllText(file, mode + content);
             }
         }
 
         public void GenerateLog(Exception ex, string file) {
-            if (LogMethod == Method.Daily) {
-                string mode = "";
-                if (LogMode == Mode.Success) {
-                    mode = "[SUCCESS]";
-                }
-
-                if (LogMode == Mode.Info) {
-                    mode = "[INFO]";
-                }
-
-                if (LogMode == Mode.Warning) {
-                    mode = "[WARNING]";
-                }
-
-                if (LogMode == Mode.Error) {
-                    mode = "[ERROR]";
-                }
-
-                string text = Environment.NewLine + ex.TargetSite?.ToString() + Environment.NewLine +
-                              ex.Message + Environment.NewLine + ex.Source;
-                if (File.Exists(file)) {
-                    File.AppendAllText(file, Environment.NewLine + mode + text);
-                }
-                else {
-                    File.WriteAllText(file, mode + text);
-                }
-            }
-            else if (LogMethod == Method.AtMoment) {
-                string mode = "";
-                if (LogMode == Mode.Success) {
-                    mode = "[SUCCESS]";
-                }
-
-                if (LogMode == Mode.Info) {
-                    mode = "[INFO]";
-                }
-
-                if (LogMode == Mode.Warning) {
-                    mode = "[WARNING]";
-                }
-
-                if (LogMode == Mode.Error) {
-                    mode = "[ERROR]";
-                }
-
-                string text = Environment.NewLine + ex.TargetSite?.ToString() + Environment.NewLine +
-                              ex.Message + Environment.NewLine + ex.Source;
-                File.WriteAllText(file, mode + text);
-            }
+            GenerateLog(Environment.NewLine + ex.TargetSite?.ToString() + Environment.NewLine +
+                        ex.Message + Environment.NewLine + ex.Source, file);
         }
     }
 }
